@@ -20,6 +20,80 @@ namespace Obsalin;
 
 public partial class FrmEncuentra24Colombia : FrmWithCallBack
 {
+    public FrmEncuentra24Colombia(Account account, object frmMenu) : base(account, frmMenu)
+    {
+        InitializeComponent();
+        Browser = new Browser(MainWeb);
+        Driver = new Driver(MainWeb);
+        Session.Results.ForEach(Result.AddData);
+        Session.Logs.ForEach(Log.AddData);
+        Session.SetData(Result.Datas, Log.Datas);
+        CmbCategory.Text = Session.Category;
+        NumLimit.Value = Session.TargetLimit;
+        IsDebug.Checked = Session.IsDebug;
+        IsLoadImages.Checked = Session.IsLoadImage;
+        TranslateForm();
+    }
+
+    /// <summary>
+    /// Starts a run on the UI thread: the list phase collects targets, then GetDetail visits them.
+    /// </summary>
+    public void Start()
+    {
+        Session.Category = CmbCategory.Text;
+        Session.TargetLimit = (int)NumLimit.Value;
+        Session.IsDebug = IsDebug.Checked;
+        Session.IsLoadImage = IsLoadImages.Checked;
+        BeginInvoke(new Action(async () =>
+        {
+            Session.IsProcessing = true;
+            timerSaveSetting.Enabled = true;
+            try
+            {
+                await Browser.NavigateAndWaitAsync(Session.Cfg.FilterUrls + GetCategoryId(Session.Category), 30000);
+                bool isNew = true;
+                while (Session.IsProcessing && isNew && Session.Targets.Count < Session.TargetLimit)
+                {
+                    isNew = false;
+                    foreach (var element in await GetList())
+                    {
+                        string url = await element.EvaluateFunctionAsync<string>("(el) => (el.querySelector('a') || el).href ?? ''", element);
+                        if (Session.Targets.Count >= Session.TargetLimit || Session.ListIds.Contains(url)) continue;
+                        string name = await element.EvaluateFunctionAsync<string>("(el) => el.innerText", element);
+                        Session.ListIds.Add(url);
+                        Session.Targets.Add(new LeadTarget { Url = url, Name = name });
+                        isNew = true;
+                    }
+                    if (isNew && Session.Targets.Count < Session.TargetLimit)
+                    {
+                        ScrollAndNextPage();
+                        await Task.Delay(new RandomGenerator().RandomNumber(Session.Cfg.IntervalNextPageMin, Session.Cfg.IntervalNextPageMax) * 1000);
+                    }
+                }
+                await GetDetail();
+            }
+            catch (Exception ex)
+            {
+                AddLog(string.Format(LangText.Current.ErrorDetail, 0, ex.Message), "Error", true);
+            }
+            StopScrape();
+            timerSaveSetting.Enabled = false;
+        }));
+    }
+
+    public void ResetCount()
+    {
+        Result.Datas.Clear();
+        Result.Refresh();
+        SaveSession(false);
+        ((dynamic)FrmMenu).sendCountent(Account, "0");
+    }
+
+    public void IsLoadImages_Loop(string src, bool addToDebug)
+    {
+        if (IsLoadImages.Checked) AddLog(src, "Image", addToDebug);
+    }
+
     public void ShowWaiting(int inSecond)
     {
         this.Invoke(new Action(() =>
@@ -162,7 +236,7 @@ public partial class FrmEncuentra24Colombia : FrmWithCallBack
         return await MainWeb.GetListElements("document.querySelectorAll('.ad-list-item.normal')");
     }
 
-    public async void GetDetail()
+    public async void GetDetailFromHtml()
     {
         var Lines = await MainWeb.GetLines("document.querySelector('html').outerHTML");
         var dom = new DevToolsDomImpl();

@@ -1,0 +1,17 @@
+using System.Threading.Tasks;
+
+namespace Obsalin
+{
+    public interface IPlugin2
+    {
+        string Name();
+
+        FrmTemplate PluginForm();
+
+        Task Start();
+
+        void Stop();
+
+        void ResetCount();
+    }
+}
