@@ -64,9 +64,9 @@ namespace Microsoft.Web.WebView2.Core
 
         internal void Close()
         {
-            if (page.IsValueCreated)
+            if (page.IsValueCreated && page.Value.Status == TaskStatus.RanToCompletion)
             {
-                Task.Run(async () => await (await Page).Browser.CloseAsync()).Wait(5000);
+                Task.Run(() => page.Value.Result.Browser.CloseAsync()).Wait(5000);
             }
         }
     }
