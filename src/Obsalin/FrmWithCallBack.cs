@@ -17,7 +17,7 @@ namespace Obsalin
 
         public readonly string ToolName;
 
-        public AppSession Session { get; protected set; }
+        public AppSession Session { get; }
 
         protected Browser Browser;
 
