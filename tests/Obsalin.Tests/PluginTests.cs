@@ -14,6 +14,11 @@ namespace Obsalin.Tests
     {
         private static readonly string Pages = Path.Combine(Path.GetTempPath(), "obsalin-pages");
 
+        /// <summary>
+        /// The nesting of the list page's next-page button, after four other children of the body.
+        /// </summary>
+        private const string Pager = "<div><div><div><div><div><p></p><p></p><div><div><div><div><div><b></b><b></b><b></b><b></b><b></b><b></b>";
+
         private static string Page(string name, string body)
         {
             Directory.CreateDirectory(Pages);
@@ -215,9 +220,8 @@ namespace Obsalin.Tests
         public void ListPhase_PagesOnThroughTheNextButton_SkippingKnownLinksAndKeepingTheLimit()
         {
             Page("page2.html", Ads("page3", "page4", "page5"));
-            string nest = "<div><div><div><div><p></p><p></p><div><div><div><div><div>";
-            string next = string.Concat(Enumerable.Repeat("<b></b>", 6)) + "<button onclick=\"location='page2.html'\">go</button>";
-            var list = Page("page1.html", Ads("page1", "page2") + "<p></p><p></p><p></p><div>" + nest + next + string.Concat(Enumerable.Repeat("</div>", 11)) + "<a style='position:fixed;top:3000px'>Next</a>");
+            string next = "<button onclick=\"location='page2.html'\">go</button>";
+            var list = Page("page1.html", Ads("page1", "page2") + "<p></p><p></p><p></p>" + Pager + next + string.Concat(Enumerable.Repeat("</div>", 10)) + "<a style='position:fixed;top:3000px'>Next</a>");
             var menu = Open("page", s => { s.Cfg.FilterUrls = list; s.TargetLimit = 3; s.ListIds.Add(Url("page2")); s.Cfg.IntervalNextPageMin = s.Cfg.IntervalNextPageMax = 2; });
             var form = Form(menu);
 
@@ -227,6 +231,22 @@ namespace Obsalin.Tests
             Assert.Equal(new[] { Url("page2"), Url("page1"), Url("page3"), Url("page4") }, form.Session.ListIds);
             Assert.True(Logged(menu, "7 - " + Url("page4")));
             Assert.False(Logged(menu, "7 - " + Url("page2")));
+            Close(menu);
+        }
+
+        [Fact]
+        public void ListPhase_WithoutANextLink_ScrollsOnUntilTheNextButtonAppears()
+        {
+            Page("steps2.html", Ads("steps2"));
+            string appear = "<script>onscroll = () => { if (scrollY > 5050 && !document.querySelector('button')) document.querySelector('b').parentNode.insertAdjacentHTML('beforeend', \"<button onclick=\\\"location='steps2.html'\\\">go</button>\"); };</script>";
+            var list = Page("steps1.html", Ads("steps1") + "<p></p><p></p><p></p><p></p>" + Pager + string.Concat(Enumerable.Repeat("</div>", 10)) + "<div style='height:20000px'></div>" + appear);
+            var menu = Open("steps", s => { s.Cfg.FilterUrls = list; s.TargetLimit = 2; s.Cfg.IntervalNextPageMin = s.Cfg.IntervalNextPageMax = 30; });
+            var form = Form(menu);
+
+            Ui.Run(() => menu.Plugin.Start());
+            Until(() => Logged(menu, LangText.Current.Completed.Replace("{Total}", "T")), 90);
+
+            Assert.Equal(new[] { Url("steps1"), Url("steps2") }, form.Session.ListIds);
             Close(menu);
         }
 
