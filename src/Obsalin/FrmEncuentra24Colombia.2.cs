@@ -153,7 +153,7 @@ namespace Obsalin
 
                                 var opinion = await Driver.FindElementSafe(".rating-kpi", true);
                                 if (opinion != null)
-                                    newItem.Rating = await opinion.EvaluateFunctionAsync<string>(@"(el) => el.querySelector('.rating-seller').innerText??''", opinion);
+                                    newItem.Rating = await opinion.EvaluateFunctionAsync<string>(@"(el) => el.querySelector('.rating-seller')?.innerText??''", opinion);
 
                                 step = 14;
                                 var ubi = await Driver.FindElementSafe("#map", true);
@@ -223,7 +223,7 @@ namespace Obsalin
                                 Session.Targets.RemoveAll(x => x.Url == newItem.Url);
 
                                 Result.AddData(newItem);
-                                Session.LastUpdate = System.DateTime.Now;
+                                Session.LastUpdate = System.DateTime.UtcNow;
                                 SaveSession(false);
                                 ((dynamic)FrmMenu).sendCountent(Account, Result.Datas.Count.ToString());
 
@@ -254,7 +254,7 @@ namespace Obsalin
                 StopScrape();
                 timerSaveSetting.Enabled = false;
                 Session.LastProcess = "";
-                Session.LastUpdate = System.DateTime.Now;
+                Session.LastUpdate = System.DateTime.UtcNow;
                 SaveSession(false);
 
                 step = 24;
@@ -267,7 +267,8 @@ namespace Obsalin
                 }
 
                 step = 25;
-                Browser.WebView.CoreWebView2.Navigate(url);
+                if (!string.IsNullOrEmpty(url))
+                    Browser.WebView.CoreWebView2.Navigate(url);
 
                 string message = LangText.Current.Completed.Replace("{Total}", ToolName);
                 AddLog(message, "朕朲机朳", true);
