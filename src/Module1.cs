@@ -1,12 +1,10 @@
 using System.Reflection;
 using System.Text;
-using System.Linq;
 
 internal class Module1
 {
 	public static string SERT(string e, int n)
 	{
-		string text;
 		int num;
 		char c;
 		StringBuilder o;
@@ -16,10 +14,9 @@ internal class Module1
 		if (Assembly.GetExecutingAssembly().FullName == Assembly.GetCallingAssembly().FullName)
 		{
 			o = new StringBuilder();
-			text = e;
-			for (num = 0; num < text.Length; num++)
+			for (num = 0; num < e.Length; num++)
 			{
-				c = text[num];
+				c = e[num];
 				o.Append((char)(c ^ n));
 			}
 			return o.ToString();

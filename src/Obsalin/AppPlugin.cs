@@ -1,10 +1,5 @@
 using System;
-using System.CodeDom;
-using System.Windows.Forms;
-using Timer = System.Threading.Timer;
-
 using System.Threading.Tasks;
-using Microsoft.CSharp.RuntimeBinder;
 
 namespace Obsalin
 {
@@ -26,10 +21,7 @@ namespace Obsalin
 
 		public string Name()
 		{
-			string code = Account.Code;
-			string s = "䵖";
-			int num2 = 1869041015;
-			return code + Module1.SERT(s, num2) + Account.Id;
+			return Account.Code + Module1.SERT("䵖", 1869041015) + Account.Id;
 		}
 
 		public FrmTemplate PluginForm()
