@@ -28,9 +28,9 @@ namespace Obsalin
                 }));
 
                 step = 2;
-                var rsc = Session.Targets.ToList();
+                var targets = Session.Targets.ToList();
 
-                foreach (var item in rsc)
+                foreach (var item in targets)
                 {
                     if (!Session.IsProcessing) return;
 
@@ -112,8 +112,6 @@ namespace Obsalin
                                     {
                                         newItem.Phone = regex.Replace(phoneHtml, "\ue301", 1);
                                     }
-
-                                    phoneHtml = null;
                                 }
 
                                 step = 12;
@@ -122,25 +120,21 @@ namespace Obsalin
                                 {
                                     await agent.ScrollIntoViewIfNeededAsync(null);
 
-                                    var html = await agent.EvaluateFunctionAsync<string>(@"(el) => el.innerText ??''", agent);
+                                    var agentText = await agent.EvaluateFunctionAsync<string>(@"(el) => el.innerText ??''", agent);
 
-                                    html = html.ReplaceByEmpty("즎", "㧓", "嚇", "\uE0D2", "縺", "ጽ", "ﻳﺯﺜﺋﻙﺗ\uFE03ﺔﺜﺋﺖ");
+                                    agentText = agentText.ReplaceByEmpty("즎", "㧓", "嚇", "\uE0D2", "縺", "ጽ", "ﻳﺯﺜﺋﻙﺗ\uFE03ﺔﺜﺋﺖ");
 
                                     var s = StringHelper.GetBetween(Session.Cfg.PhoneFormat, "詪", "藍");
                                     var regex = new Regex(Regex.Escape(s ?? ""));
-                                    if (!string.IsNullOrEmpty(html))
+                                    if (!string.IsNullOrEmpty(agentText))
                                     {
-                                        html = regex.Replace(html, "⢢", 1);
-                                        if (!string.IsNullOrEmpty(html))
+                                        agentText = regex.Replace(agentText, "⢢", 1);
+                                        if (!string.IsNullOrEmpty(agentText))
                                         {
-                                            if (newItem.Phone == null || !html.Contains(newItem.Phone))
-                                                newItem.Phone2 = StringHelper.FormatPhone(html, Session.Cfg.PhoneFormat, Session.Cfg.FilterPhoneInitial);
+                                            if (newItem.Phone == null || !agentText.Contains(newItem.Phone))
+                                                newItem.Phone2 = StringHelper.FormatPhone(agentText, Session.Cfg.PhoneFormat, Session.Cfg.FilterPhoneInitial);
                                         }
                                     }
-
-                                    html = null;
-                                    s = null;
-                                    regex = null;
                                 }
 
                                 if (!string.IsNullOrEmpty(newItem.Phone))
@@ -156,10 +150,10 @@ namespace Obsalin
                                     newItem.Rating = await opinion.EvaluateFunctionAsync<string>(@"(el) => el.querySelector('.rating-seller')?.innerText??''", opinion);
 
                                 step = 14;
-                                var ubi = await Driver.FindElementSafe("#map", true);
-                                if (ubi != null)
+                                var map = await Driver.FindElementSafe("#map", true);
+                                if (map != null)
                                 {
-                                    string coords = await ubi.EvaluateFunctionAsync<string>(@"(el) => el.getAttribute('data-adparams')", ubi);
+                                    string coords = await map.EvaluateFunctionAsync<string>(@"(el) => el.getAttribute('data-adparams')", map);
                                     coords = StringHelper.GetBetween(coords, "\uF385\uF3D2\uF39E", "鍐錌");
 
                                     newItem.Longitude = coords.Split("㳳", StringSplitOptions.None).LastOrDefault();
@@ -167,10 +161,10 @@ namespace Obsalin
                                 }
 
                                 step = 15;
-                                var ubia = await Driver.FindElementSafe("#addres_data", true);
-                                if (ubia != null)
+                                var addressData = await Driver.FindElementSafe("#addres_data", true);
+                                if (addressData != null)
                                 {
-                                    string address = await ubia.EvaluateFunctionAsync<string>("", ubia);
+                                    string address = await addressData.EvaluateFunctionAsync<string>("", addressData);
 
                                     if (address.Contains("髉"))
                                     {
@@ -193,7 +187,7 @@ namespace Obsalin
                                 }
 
                                 step = 17;
-                                if (ubi == null)
+                                if (map == null)
                                 {
                                     var mapLink = await Driver.FindElementSafe(".map-section", true);
                                     if (mapLink != null)
@@ -223,7 +217,7 @@ namespace Obsalin
                                 Session.Targets.RemoveAll(x => x.Url == newItem.Url);
 
                                 Result.AddData(newItem);
-                                Session.LastUpdate = System.DateTime.UtcNow;
+                                Session.LastUpdate = DateTime.UtcNow;
                                 SaveSession(false);
                                 ((dynamic)FrmMenu).sendCountent(Account, Result.Datas.Count.ToString());
 
@@ -245,25 +239,25 @@ namespace Obsalin
                     }
 
                     step = 22;
-                    int wl = new RandomGenerator().RandomNumber(Session.Cfg.IntervalDetailMin, Session.Cfg.IntervalDetailMax);
-                    ShowWaiting(wl);
-                    await Task.Delay(wl * 1000);
+                    int waitSeconds = new RandomGenerator().RandomNumber(Session.Cfg.IntervalDetailMin, Session.Cfg.IntervalDetailMax);
+                    ShowWaiting(waitSeconds);
+                    await Task.Delay(waitSeconds * 1000);
                 }
 
                 step = 23;
                 StopScrape();
                 timerSaveSetting.Enabled = false;
                 Session.LastProcess = "";
-                Session.LastUpdate = System.DateTime.UtcNow;
+                Session.LastUpdate = DateTime.UtcNow;
                 SaveSession(false);
 
                 step = 24;
                 int timeout = 10000;
-                int ct = 0;
-                while (ct < timeout / 100 && Result.Datas.Where(x => x.Progres < 2).Count() != 0)
+                int ticks = 0;
+                while (ticks < timeout / 100 && Result.Datas.Where(x => x.Progres < 2).Count() != 0)
                 {
                     await Task.Delay(100);
-                    ct += 1;
+                    ticks += 1;
                 }
 
                 step = 25;
