@@ -51,7 +51,7 @@ namespace Obsalin
             return webView.CoreWebView2.EvaluateElementsAsync(javaScript);
         }
 
-        public static async Task<string> GetLines(this Microsoft.Web.WebView2.WinForms.WebView2 webView, string javaScript)
+        public static async Task<string> GetString(this Microsoft.Web.WebView2.WinForms.WebView2 webView, string javaScript)
         {
             return JsonConvert.DeserializeObject<string>(await webView.CoreWebView2.ExecuteScriptAsync(javaScript));
         }

@@ -89,7 +89,7 @@ public partial class FrmEncuentra24Colombia : FrmWithCallBack
         ((dynamic)FrmMenu).sendCountent(Account, "0");
     }
 
-    public void IsLoadImages_Loop(string src, bool addToDebug)
+    public void LogImage(string src, bool addToDebug)
     {
         if (IsLoadImages.Checked) AddLog(src, "Image", addToDebug);
     }
@@ -238,21 +238,21 @@ public partial class FrmEncuentra24Colombia : FrmWithCallBack
 
     public async void GetDetailFromHtml()
     {
-        var Lines = await MainWeb.GetLines("document.querySelector('html').outerHTML");
+        var Html = await MainWeb.GetString("document.querySelector('html').outerHTML");
         var dom = new DevToolsDomImpl();
         var Data = new Dictionary<string, object>();
 
-        dom.LoadFromHtml(Lines);
+        dom.LoadFromHtml(Html);
         try
         {
             try
             {
-                var NextImagesPart = dom.QuerySelectorAll(".post__photoview_slider.owl-carousel .post__photoview-item .post__photoview-item-image img");
-                for (var I = 0; I < NextImagesPart.Length; I++)
+                var Images = dom.QuerySelectorAll(".post__photoview_slider.owl-carousel .post__photoview-item .post__photoview-item-image img");
+                for (var I = 0; I < Images.Length; I++)
                 {
-                    var Item = NextImagesPart[I];
+                    var Item = Images[I];
                     var ItemSrc = Item.Attributes.Where(x => x.Name == "src").FirstOrDefault().Value;
-                    IsLoadImages_Loop(ItemSrc, true);
+                    LogImage(ItemSrc, true);
                 }
             }
             catch { }
