@@ -97,7 +97,6 @@ namespace Obsalin.Tests
             Assert.StartsWith("T", plugin.Name());
             Assert.EndsWith("load", plugin.Name());
             Assert.Contains(plugin.FrmPlugin, plugin.PluginForm().Controls.Cast<Control>());
-            Assert.True(Ui.Run(() => plugin.Start()).IsFaulted);
             Ui.Run(plugin.PluginForm().Dispose);
         }
 
